@@ -8,6 +8,7 @@ public class SkinValues : MonoBehaviour
 {
     public static SkinValues instance;
     int consecutivePerfect = 0;
+    int perfectInGame = 0;
     void Awake () 
     {
         instance = this;
@@ -16,6 +17,7 @@ public class SkinValues : MonoBehaviour
     public void StartGame()
     {
         consecutivePerfect = 0;
+        perfectInGame = 0;
     }
 
     public void Score(int score,bool isPerfect, int addedScore)
@@ -28,6 +30,8 @@ public class SkinValues : MonoBehaviour
         {
             PerfectInTotal++;
             consecutivePerfect++;
+            perfectInGame++;
+            PerfectInOneGame = perfectInGame;
             // The setter keeps the best streak, so a shorter one never overwrites it.
             ConsecutivePerfectInOneGame = consecutivePerfect;
             UIManager.instance.showCleanShotText();

@@ -25,7 +25,7 @@ public class SocketTCP : MonoBehaviour
     
     private int zeroReadCounter;
     
-    private string server = "203.0.113.10";
+    public string server = "203.0.113.10";
     
     private int port = 8450;
 

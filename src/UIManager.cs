@@ -137,7 +137,7 @@ public class UIManager : MonoBehaviour
 
     string MissionText(MissionTypes type, int targetValue)
     {
-        if (type == MissionTypes.GameCount)return "Play " + targetValue + " games";
+        if (type == MissionTypes.GamePlayed)return "Play " + targetValue + " games";
         if (type == MissionTypes.PerfectInOneGame)return "Perfect " + targetValue + " shots in one game";
         if (type == MissionTypes.PerfectInTotal) return "Perfect " + targetValue + " total shots";
         if (type == MissionTypes.ScoreInOneGame) return "Score " + targetValue + " in one game";

@@ -1,5 +1,5 @@
 /// <summary>
-/// How a basket went in: a regular shot, or a clean shot that touched neither board nor rim.
+/// How ScoreManager sorted a basket: a regular shot scores 1, clean shots in a row score more.
 /// </summary>
 public enum ScoreType
 {

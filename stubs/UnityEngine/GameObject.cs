@@ -55,6 +55,8 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
+
+        public T[] GetComponents<T>() => components.OfType<T>().ToArray();
     }
 
     public class Component : Object
@@ -65,7 +67,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
 
-        public T[] GetComponents<T>() => gameObject.components.OfType<T>().ToArray();
+        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
     }
 
     public class Transform : Component

@@ -14,6 +14,13 @@ public abstract class SceneTest : IDisposable
     protected SceneTest()
     {
         PlayerPrefs.DeleteAll();
+        Launch();
+    }
+
+    /// <summary>A new launch of the game: the scene built anew and its first frame run.</summary>
+    protected static void Launch()
+    {
+        EngineLoop.Quit();
         Scene.Build(null, "127.0.0.1");
         EngineLoop.Step(0.02f);
     }

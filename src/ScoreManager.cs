@@ -236,7 +236,7 @@ public class ScoreManager : MonoBehaviour {
     {
 
         HitFirstCheck = false;
-        bool cleanShotCondition1 = !hitRim && !HasHitRimBoard ();
+        bool cleanShotCondition1 = !hitRim && !hitBoard && !HasHitRimBoard ();
         // A rim touch still counts as clean if it came less than 0.1 s ago and the ball did not
         // bounce around the rim.
         bool cleanShotCondition2 = hitRim && (maxRimTime - rimTimer) < 0.1 && !HasBouncedTheRim ();

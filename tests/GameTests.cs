@@ -60,6 +60,8 @@ public class GameTests : SceneTest
         }
         // A board hit within 0.4 s of a rim hit is rim-board, not clean.
         Assert.Equal(1, Shot(() => { Score.HitRim(true); Frames(0.3f); Score.HitBoard(); }));
+        // A board hit alone just before the basket is not clean either.
+        Assert.Equal(1, Shot(() => Score.HitBoard()));
         // A rim touch in the last 0.1 s is still clean, an older one is not.
         Assert.Equal(2, Shot(() => { Score.HitRim(true); Frames(0.04f); }));
         Assert.Equal(1, Shot(() => { Score.HitRim(true); Frames(0.15f); }));

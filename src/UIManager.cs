@@ -168,7 +168,7 @@ public class UIManager : MonoBehaviour
         else
         {
             mainMenu.SetActive(true);
-            ingameMenu.SetActive(true);
+            ingameMenu.SetActive(false);
             RateUs.instance.GameOver();
         }
 

@@ -147,6 +147,7 @@ public class GameTests : SceneTest
         GameManager.Instance.GameOver();
         Assert.False(UI.endPanel.activeSelf);
         Assert.True(UI.mainMenu.activeSelf);
+        Assert.False(UI.ingameMenu.activeSelf);
 
         adController.current.incentivizedAvailable = false;
         GameManager.Instance.StartGame();

@@ -45,11 +45,13 @@ public class SocketTCP : MonoBehaviour
 
     /// <summary>
     /// Connects on a new background thread so the blocking connect never stalls the frame; any
-    /// failure just leaves connected false for Update to retry.
+    /// failure just leaves connected false for Update to retry. Only one attempt runs at a time, as a
+    /// connect can block longer than the six seconds between retries.
     /// </summary>
     public void StartConnection()
     {
-        new Thread(() => {
+        if (connectionThread != null && connectionThread.IsAlive) return;
+        connectionThread = new Thread(() => {
             try
             {
                 Thread.CurrentThread.IsBackground = true;
@@ -60,13 +62,15 @@ public class SocketTCP : MonoBehaviour
             {
                 CloseConnection();
             }
-        }).Start();
+        });
+        connectionThread.Start();
     }
 
 
     public void Update()
     {
-        // Every 6 seconds a new connection attempt starts while connected is false.
+        // Every 6 seconds a new connection attempt starts while connected is false, unless the last
+        // one is still running.
         reconnection_timer -= Time.deltaTime;
         if (reconnection_timer <= 0)
         {

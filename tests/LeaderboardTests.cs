@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using Google.Protobuf;
@@ -37,6 +38,31 @@ public class LeaderboardTests : SceneTest
         finally
         {
             server.Stop();
+        }
+    }
+
+    [Fact]
+    public void NoRetryWhileAConnectStillBlocks()
+    {
+        Thread.Sleep(200); // the launch's attempt is refused first
+        // A listener with a full queue drops new connects, so the game's connect blocks.
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 8450);
+        listener.Start(1);
+        try
+        {
+            TcpClient[] queued = { new TcpClient("127.0.0.1", 8450), new TcpClient("127.0.0.1", 8450) };
+            Frames(6f);
+            Thread.Sleep(200);
+            Frames(6f);
+            foreach (TcpClient c in queued) listener.AcceptTcpClient().Close();
+            int connects = 0;
+            for (DateTime end = DateTime.Now.AddSeconds(2.5); DateTime.Now < end; Thread.Sleep(10))
+                if (listener.Pending()) { listener.AcceptTcpClient(); connects++; }
+            Assert.Equal(1, connects);
+        }
+        finally
+        {
+            listener.Stop();
         }
     }
 

@@ -254,13 +254,13 @@ public class UIManager : MonoBehaviour
         int maxRowCountOfBig = 10;
 
         //Satır limit kontrolü
-        if (lbm.LeaderboardScores.Count < 3)
+        if (lbm.LeaderboardScores.Count < maxRowCountOfSmall)
         {
             // With fewer entries than rows, only that many rows are written. Rows past the count
             // keep their earlier content.
             maxRowCountOfSmall = lbm.LeaderboardScores.Count;
         }
-        if (lbm.LeaderboardScores.Count < 10)
+        if (lbm.LeaderboardScores.Count < maxRowCountOfBig)
         {
             maxRowCountOfBig = lbm.LeaderboardScores.Count;
         }

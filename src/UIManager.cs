@@ -103,8 +103,8 @@ public class UIManager : MonoBehaviour
             if (item.IsUnlocked) openedSkinQuantity++;
         }
         openedText.text = openedSkinQuantity + "/" + skinItems.Count;
-        // The float casts avoid integer division; 3 of 12 unlocked gives 0.25.
-        openedSkinBar.fillAmount = (float)openedSkinQuantity / (float)skinItems.Count;
+        // The float cast avoids integer division; 3 of 12 unlocked gives 0.25.
+        openedSkinBar.fillAmount = (float)openedSkinQuantity / skinItems.Count;
     }
 
 
@@ -116,7 +116,7 @@ public class UIManager : MonoBehaviour
         ballOnMission.sprite = ballSprite;
         pregresTxt.text = currentValue + "/" + targetValue;
         // For example, 3 of 10 gives 0.3 rather than the 0 of integer division.
-        progressBarForPopup.fillAmount = (float)currentValue / (float)targetValue;
+        progressBarForPopup.fillAmount = (float)currentValue / targetValue;
 
         // The try button is shown only while a rewarded ad is ready.
         if (!adController.current.isIncentivizedAvailable())

@@ -203,10 +203,10 @@ public class ScoreManager : MonoBehaviour {
         bool fromFront = false, fromBack = false, hasBoard=false;
         int frontCount = 0, backCount=0;
         // The window is measured from the last logged contact, not from the current time.
-        float lastScoreTime = shotLogs [shotLogs.Count - 1].time;
+        float lastContactTime = shotLogs [shotLogs.Count - 1].time;
         for (int i = shotLogs.Count - 1; i >= 0; i--) 
         {
-            if (Mathf.Abs(shotLogs [i].time - lastScoreTime)<= 1f) 
+            if (Mathf.Abs(shotLogs [i].time - lastContactTime)<= 1f) 
             {
                 if (shotLogs [i].type == "RimFront"){
                     fromFront = true;
@@ -221,7 +221,7 @@ public class ScoreManager : MonoBehaviour {
         }
         for (int i = shotLogs.Count - 1; i >= 0; i--) 
         {
-            if (Mathf.Abs(shotLogs [i].time - lastScoreTime)<= 1f) 
+            if (Mathf.Abs(shotLogs [i].time - lastContactTime)<= 1f) 
             {
                 if (shotLogs [i].type == "RimBoard" || shotLogs [i].type == "Board")
                     hasBoard= true;
